@@ -1,0 +1,13 @@
+namespace BluePrismCnv.Views;
+
+/// <summary>
+/// Логика взаимодействия для DuplicatesMapResultPage.xaml
+/// </summary>
+public partial class DuplicatesMapResultPage : Page
+{
+    public DuplicatesMapResultPage()
+    {
+        // InitializeComponent loads the page markup; named elements are null before it runs.
+        InitializeComponent();
+    }
+}

@@ -1,0 +1,16 @@
+using Microsoft.Web.WebView2.Core;
+using System.Windows.Controls;
+
+namespace BluePrismCnv.Views;
+
+/// <summary>
+/// Логика взаимодействия для ResultPage.xaml
+/// </summary>
+public partial class ResultPage : Page
+{
+    public ResultPage()
+    {
+        // InitializeComponent loads the page markup; named elements are null before it runs.
+        InitializeComponent();
+    }
+}

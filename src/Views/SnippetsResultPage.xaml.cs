@@ -1,0 +1,13 @@
+namespace BluePrismCnv.Views;
+
+/// <summary>
+/// Логика взаимодействия для SnippetsResultPage.xaml
+/// </summary>
+public partial class SnippetsResultPage : Page
+{
+    public SnippetsResultPage()
+    {
+        // InitializeComponent loads the page markup; named elements are null before it runs.
+        InitializeComponent();
+    }
+}

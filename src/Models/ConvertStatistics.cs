@@ -81,7 +81,7 @@ public class ConvertStatistics : StatisticsBase, IConvertStatistics
         if (status == ConvertStatusEm.Unconverted)
         {
             addToDic(in d, in navigateName);
-            var m = _UnconvertedNavigatesDic;
+            IDictionary<string, int> m = _UnconvertedNavigatesDic;
             addToDic(in m, in txt);
         }
         else
@@ -93,7 +93,7 @@ public class ConvertStatistics : StatisticsBase, IConvertStatistics
         // Every stage counts toward the total by type name, whatever its status.
         var key = xStage.Type.ToString();
 
-        var m = _TotalActivitiesDic;
+        IDictionary<string, int> m = _TotalActivitiesDic;
         addToDic(in m, in key);
 
         var d = _getTargetDic(in status);

@@ -1,3 +1,4 @@
+using System.IO;
 using BluePrismCnv.Business.Sherpa;
 
 namespace BluePrismCnv.Models;

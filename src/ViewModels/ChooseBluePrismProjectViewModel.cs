@@ -155,6 +155,7 @@ namespace BluePrismCnv.ViewModels
 														   (level, page, message, stage) => logSet.Add( new SherpaCore.Models.LogMessage( level, page, message, stage ) ),
 														   _this._cancellation,
 														   statistics );
+						logSet.Add( new SherpaCore.Models.LogMessage( SherpaCore.Models.MsgLevelEm.ToDo, "", statistics.ToText() ) );
 
 						// Navigation and messaging touch WPF objects, so they are marshalled to
 						// the UI thread from the worker task.

@@ -133,27 +133,27 @@ public class ChooseResultFolderAndConvertingViewModel : BaseViewModel<ChooseResu
                         stats.Start();
 
                         var startEnd = new ProgessCallback(
-                                startEndCallback: new StartEndCallback(
-                                    () => _ = Application.Current.Dispatcher.Invoke(() => _this.ConvertStage = StageEm.Active),
+                                Convert: new StartEndCallback(
+                                    () => _ = Application.Current.Dispatcher.Invoke(() => _this.ConvertStage = StageEm.Working),
                                     () => _ = Application.Current.Dispatcher.Invoke(() => _this.ConvertStage = StageEm.Done)
                                 ),
-                                linkCallback: new StartEndCallback(
-                                    () => _ = Application.Current.Dispatcher.Invoke(() => _this.LinkStage = StageEm.Active),
+                                Link: new StartEndCallback(
+                                    () => _ = Application.Current.Dispatcher.Invoke(() => _this.LinkStage = StageEm.Working),
                                     () => _ = Application.Current.Dispatcher.Invoke(() => _this.LinkStage = StageEm.Done)
                                 ),
-                                arrangementCallback: new StartEndCallback(
-                                    () => _ = Application.Current.Dispatcher.Invoke(() => _this.ArrangementStage = StageEm.Active),
+                                Arrangement: new StartEndCallback(
+                                    () => _ = Application.Current.Dispatcher.Invoke(() => _this.ArrangementStage = StageEm.Working),
                                     () =>
                                     {
                                         _this._incProgressValue(PROGESS_ARRANGEMENT_DONE);
                                         _ = Application.Current.Dispatcher.Invoke(() => _this.ArrangementStage = StageEm.Done);
                                     }
                                 ),
-                                saveCallback: new StartEndCallback(
+                                Save: new StartEndCallback(
                                     () =>
                                     {
                                         _this._incProgressValue(PROGESS_SAVE);
-                                        _ = Application.Current.Dispatcher.Invoke(() => _this.SaveStage = StageEm.Active);
+                                        _ = Application.Current.Dispatcher.Invoke(() => _this.SaveStage = StageEm.Working);
                                     },
                                     () =>
                                     {

@@ -9,6 +9,7 @@ using System.Windows;
 using System.Windows.Controls;
 using BluePrismCnv.Business;
 using BluePrismCnv.Business.Sherpa;
+using BluePrismCnv.Business.Presentations.Models;
 using BluePrismCnv.Models;
 using BluePrismCnv.Properties;
 using BluePrismCnv.Views;
@@ -233,26 +234,26 @@ public class ConvertViewModel(
                           new ProgessCallback
                           (
                               new StartEndCallback(
-                                  start: () =>
+                                  Start: () =>
                                            Application.Current.Dispatcher.Invoke(() =>
-                                                                                    _this.ConvertStage = StageEm.Active),
-                                  end: () =>
+                                                                                    _this.ConvertStage = StageEm.Working),
+                                  End: () =>
                                            Application.Current.Dispatcher.Invoke(() =>
                                                                                     _this.ConvertStage = StageEm.Done)
                               ),
                               new StartEndCallback(
-                                  start: () =>
+                                  Start: () =>
                                            Application.Current.Dispatcher.Invoke(() =>
-                                                                                    _this.LinkStage = StageEm.Active),
-                                  end: () =>
+                                                                                    _this.LinkStage = StageEm.Working),
+                                  End: () =>
                                            Application.Current.Dispatcher.Invoke(() =>
                                                                                     _this.LinkStage = StageEm.Done)
                               ),
                               new StartEndCallback(
-                                  start: () =>
+                                  Start: () =>
                                            Application.Current.Dispatcher.Invoke(() =>
-                                                                                    _this.ArrangementStage = StageEm.Active),
-                                  end: () =>
+                                                                                    _this.ArrangementStage = StageEm.Working),
+                                  End: () =>
                                   {
                                         // Progress is raised before the dispatcher call so the
                                         // taskbar moves even while the UI thread is busy.
@@ -262,13 +263,13 @@ public class ConvertViewModel(
                                   }
                               ),
                               new StartEndCallback(
-                                  start: () =>
+                                  Start: () =>
                                          {
                                              _this._incProgressValue(.85d);
                                              Application.Current.Dispatcher.Invoke(() =>
-                                                                                     _this.SaveStage = StageEm.Active);
+                                                                                     _this.SaveStage = StageEm.Working);
                                          },
-                                  end: () =>
+                                  End: () =>
                                        {
                                          _this._incProgressValue(.9d);
                                          Application.Current.Dispatcher.Invoke(() =>
@@ -313,7 +314,7 @@ public class ConvertViewModel(
                         // before the log is built.
                         await Task.Delay(100); // time for logging last message
 
-                        GlobalStatistics.Update(convertStatistics, "C:\\VS\\rpa\\_test_prj\\_bpResult\\_global_stat.txt");
+                        GlobalStatistics.Update(convertStatistics, Path.Combine(SherpaCore.AppData.AppDatasFolder, "_global_stat.txt"));
                         convertStatistics.Done();
                         // A null result means nothing was produced, so no HTML log is written and
                         // the folder is not opened.
@@ -321,7 +322,7 @@ public class ConvertViewModel(
                         {
                             var projDir =Path.GetDirectoryName(convertResult.SherpaProjectFilePath);
                             var statisticsString =  convertStatistics.ToText(convertStatistics.ElapsedTime);
-                            var logFilePath = HtmlLogHelper.CreateLog(logSet, statisticsString, destDir: projDir);
+                            var logFilePath = HtmlLogHelper.CreateLog(logSet, statisticsString, saveFolderPath: projDir);
                             // The web view belongs to the UI thread and is captured by
                             // LoadedCommand, so the view must be loaded before a conversion
                             // finishes.
@@ -382,9 +383,9 @@ public class ConvertViewModel(
               );
             // Summary lines are appended after the collector returns, so they appear at the end of
             // the log.
-            logSet.Add(new LogMessage(MsgLevelEm.Info, "", $"Done! Elapsed time: {sw.Elapsed.ToString(@"hh\:mm\:ss")}."));
-            logSet.Add(new LogMessage(MsgLevelEm.Info, "", $"{Replicate(Environment.NewLine, 2)}-----------------{Replicate(Environment.NewLine, 2)}"));
-            logSet.Add(new LogMessage(MsgLevelEm.Info, "", $"Statistics:{Replicate(Environment.NewLine, 2)}"));
+            logSet.Add(new LogMessage(MsgLevelEm.INFO, "", $"Done! Elapsed time: {sw.Elapsed.ToString(@"hh\:mm\:ss")}."));
+            logSet.Add(new LogMessage(MsgLevelEm.INFO, "", $"{Replicate(Environment.NewLine, 2)}-----------------{Replicate(Environment.NewLine, 2)}"));
+            logSet.Add(new LogMessage(MsgLevelEm.INFO, "", $"Statistics:{Replicate(Environment.NewLine, 2)}"));
             logSet.Add(new LogMessage(MsgLevelEm.ToDo, "", statistics.ToText()));
 
             // Unlike a conversion, statistics are written straight into the text block rather than

@@ -21,7 +21,8 @@ public class ResultViewModel : BaseViewModel<ResultViewModel>
       WeakReferenceMessenger.Default.Register<ConvertResultMessage>(this, (r, m) =>
       {
          SherpaProject = m.Value.sherpaProject;
-         LogFileUri = m.Value.conversionStatistics is null ? null : new Uri(m.Value.conversionStatistics);
+         // The web view refuses a null source, so a result without an HTML log shows a blank page.
+         LogFileUri = new Uri(m.Value.conversionStatistics ?? "about:blank");
          LogText = m.Value.log is null ? string.Empty : LogHelper.ToText(m.Value.log);
       });
    }
@@ -33,8 +34,8 @@ public class ResultViewModel : BaseViewModel<ResultViewModel>
    private string? _sherpaProject;
    public string? SherpaProject { get => _sherpaProject; private set => SetProperty(ref _sherpaProject, value); }
 
-   private Uri? _logFileUri;
-   public Uri? LogFileUri { get => _logFileUri; private set => SetProperty(ref _logFileUri, value); }
+   private Uri _logFileUri = new("about:blank");
+   public Uri LogFileUri { get => _logFileUri; private set => SetProperty(ref _logFileUri, value); }
 
    private string _logText = string.Empty;
    public string LogText { get => _logText; private set => SetProperty(ref _logText, value); }

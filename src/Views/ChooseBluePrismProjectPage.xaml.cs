@@ -1,5 +1,7 @@
 using System.Windows.Controls;
 using Xceed.Wpf.Toolkit;
+using BluePrismCnv.ViewModels;
+using CommunityToolkit.Mvvm.DependencyInjection;
 
 namespace BluePrismCnv.Views;
 
@@ -12,5 +14,8 @@ public partial class ChooseBluePrismProjectPage : Page
     {
         // Loads the XAML and assigns politicsContainer and politicsDropDownButton.
         InitializeComponent();
+        DataContext = Ioc.Default.GetService<ChooseBluePrismProjectViewModel>();
     }
+
+    private void ProjectFile_TextChanged(object sender, TextChangedEventArgs e) => (DataContext as ChooseBluePrismProjectViewModel)?.BluePrismProjectFileChangedCommand.Execute(e);
 }

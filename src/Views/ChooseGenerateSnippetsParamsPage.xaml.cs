@@ -1,5 +1,7 @@
 using System.Windows;
 using System.Windows.Controls;
+using BluePrismCnv.ViewModels;
+using CommunityToolkit.Mvvm.DependencyInjection;
 
 namespace BluePrismCnv.Views;
 
@@ -12,5 +14,8 @@ public partial class ChooseGenerateSnippetsParamsPage : Page
     {
         // Loads the XAML; named elements exist only after this call.
         InitializeComponent();
+        DataContext = Ioc.Default.GetService<ChooseGenerateSnippetsParamsViewModel>();
     }
+
+    private void Path_TextChanged(object sender, TextChangedEventArgs e) => (DataContext as ChooseGenerateSnippetsParamsViewModel)?.RaiseCanGenerateChangedCommand.Execute(null);
 }

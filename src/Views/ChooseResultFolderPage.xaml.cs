@@ -1,3 +1,6 @@
+using BluePrismCnv.ViewModels;
+using CommunityToolkit.Mvvm.DependencyInjection;
+
 namespace BluePrismCnv.Views;
 
 /// <summary>
@@ -11,5 +14,6 @@ public partial class ChooseResultFolderPage : Page
     public ChooseResultFolderPage()
     {
         InitializeComponent();
+        DataContext = Ioc.Default.GetService<ChooseResultFolderAndConvertingViewModel>();
     }
 }

@@ -1,3 +1,6 @@
+using BluePrismCnv.ViewModels;
+using CommunityToolkit.Mvvm.DependencyInjection;
+
 namespace BluePrismCnv.Views;
 
 /// <summary>
@@ -9,5 +12,8 @@ public partial class MainPage : Page
     {
         // InitializeComponent loads the page markup; named elements are null before it runs.
         InitializeComponent();
+        DataContext = Ioc.Default.GetService<MainPageViewModel>();
     }
+
+    private void Page_Loaded(object sender, RoutedEventArgs e) => (DataContext as MainPageViewModel)?.PageLoadedCommand.Execute(null);
 }

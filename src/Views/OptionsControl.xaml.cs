@@ -1,3 +1,6 @@
+using BluePrismCnv.ViewModels;
+using CommunityToolkit.Mvvm.DependencyInjection;
+
 namespace BluePrismCnv.Views;
 
 /// <summary>
@@ -9,5 +12,9 @@ public partial class OptionsControl : UserControl
     {
         // InitializeComponent loads the control markup; named elements are null before it runs.
         InitializeComponent();
+        DataContext = Ioc.Default.GetService<OptionsViewModel>();
     }
+
+    // These folders feed the Convert tab's CanConvert as well.
+    private void Path_TextChanged(object sender, TextChangedEventArgs e) => Ioc.Default.GetService<ConvertViewModel>()?.RaiseCanConvertChangedCommand.Execute(null);
 }

@@ -1,5 +1,7 @@
 using Microsoft.Web.WebView2.Core;
 using System.Windows.Controls;
+using BluePrismCnv.ViewModels;
+using CommunityToolkit.Mvvm.DependencyInjection;
 
 namespace BluePrismCnv.Views;
 
@@ -12,5 +14,6 @@ public partial class ResultPage : Page
     {
         // InitializeComponent loads the page markup; named elements are null before it runs.
         InitializeComponent();
+        DataContext = Ioc.Default.GetService<ResultViewModel>();
     }
 }

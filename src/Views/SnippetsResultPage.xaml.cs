@@ -1,3 +1,6 @@
+using BluePrismCnv.ViewModels;
+using CommunityToolkit.Mvvm.DependencyInjection;
+
 namespace BluePrismCnv.Views;
 
 /// <summary>
@@ -9,5 +12,6 @@ public partial class SnippetsResultPage : Page
     {
         // InitializeComponent loads the page markup; named elements are null before it runs.
         InitializeComponent();
+        DataContext = Ioc.Default.GetService<SnippetsResultViewModel>();
     }
 }

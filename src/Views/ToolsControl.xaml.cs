@@ -1,3 +1,6 @@
+using BluePrismCnv.ViewModels;
+using CommunityToolkit.Mvvm.DependencyInjection;
+
 namespace BluePrismCnv.Views;
 
 /// <summary>
@@ -9,5 +12,8 @@ public partial class ToolsControl : UserControl
     {
         // InitializeComponent loads the control markup; named elements are null before it runs.
         InitializeComponent();
+        DataContext = Ioc.Default.GetService<ToolsViewModel>();
     }
+
+    private void Path_TextChanged(object sender, TextChangedEventArgs e) => (DataContext as ToolsViewModel)?.RaiseCanGenerateChangedCommand.Execute(null);
 }

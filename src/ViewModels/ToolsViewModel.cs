@@ -222,6 +222,15 @@ public class ToolsViewModel : BaseViewModel<ToolsViewModel>
 
    public IRelayCommand GenerateSnippetsCommand { get; }
 
+   /// <summary>
+   /// Enabled through CanCancel, so a run's cancellation exists when it is pressed.
+   /// </summary>
+   public IRelayCommand CancelCommand { get; } = new RelayCommand(() =>
+   {
+      _this._cancellation!.Cancel();
+      _this.OnPropertyChanged(nameof(CanCancel));
+   });
+
 
    public IRelayCommand ActualTestCommand { get; }
 }

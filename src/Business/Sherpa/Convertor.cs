@@ -49,11 +49,11 @@ public class Convertor(BlocksPalette palette, ILinker linker, IPositionsArranger
         progress.Convert.End();
 
         progress.Link.Start();
-        diagrams.ForEach(_pageConverter.Link);
+        diagrams.ForEach(linker.Link);
         progress.Link.End();
 
         progress.Arrangement.Start();
-        diagrams.ForEach(_pageConverter.Arrange);
+        diagrams.ForEach(arranger.Arrange);
         progress.Arrangement.End();
 
         progress.Save.Start();

@@ -47,10 +47,6 @@ internal class PageConverter(BlocksPalette palette, ILinker linker, IPositionsAr
     public List<SherpaDiagram> ConvertPages(XProcess process, ConversionContext context) =>
         process.Pages.Select(page => convertPage(process, page, context)).ToList();
 
-    public void Link(SherpaDiagram diagram) => linker.Link(diagram);
-
-    public void Arrange(SherpaDiagram diagram) => arranger.Arrange(diagram);
-
     public static string Save(SherpaDiagram diagram, string folder)
     {
         Directory.CreateDirectory(folder);
@@ -65,8 +61,8 @@ internal class PageConverter(BlocksPalette palette, ILinker linker, IPositionsAr
     public List<string> ConvertToFolder(XProcess process, string folder, ConversionContext context)
     {
         List<SherpaDiagram> diagrams = ConvertPages(process, context);
-        diagrams.ForEach(Link);
-        diagrams.ForEach(Arrange);
+        diagrams.ForEach(linker.Link);
+        diagrams.ForEach(arranger.Arrange);
         return diagrams.Select(diagram => Save(diagram, folder)).ToList();
     }
 

@@ -118,7 +118,7 @@ public static class WindowTools
         var left = win.Left;
         // Right-edge overhang. The window moves left by it, but never past the work area's left
         // edge (or 0).
-        var overhang = left + win.Width - (isCountTaskBar ? SystemParameters.WorkArea.Width : SystemParameters.PrimaryScreenWidth);
+        var overhang = left + win.Width - (isCountTaskBar ? SystemParameters.WorkArea.Right : SystemParameters.PrimaryScreenWidth);
         if (overhang > 0)
         {
             win.Left = Math.Max(isCountTaskBar ? SystemParameters.WorkArea.Left : 0, left - overhang);
@@ -129,7 +129,7 @@ public static class WindowTools
         }
 
         var top = win.Top;
-        overhang = top + win.Height - (isCountTaskBar ? SystemParameters.WorkArea.Height : SystemParameters.PrimaryScreenHeight);
+        overhang = top + win.Height - (isCountTaskBar ? SystemParameters.WorkArea.Bottom : SystemParameters.PrimaryScreenHeight);
         if (overhang > 0)
         {
             win.Top = Math.Max(isCountTaskBar ? SystemParameters.WorkArea.Top : 0, top - overhang);
@@ -141,8 +141,8 @@ public static class WindowTools
     }
 
     /// <summary>
-    /// A scaleChange of 1.25 grows an 800-wide window to 1000 only if its right edge stays on the
-    /// primary screen.
+    /// A scaleChange of 1.25 grows an 800-wide window to 1000. If its right edge would pass the
+    /// primary screen, it moves left by the growth, or keeps its size when that would pass 0.
     /// </summary>
     public static void CorrectSizeWhenScale(this System.Windows.Window win, double scaleChange)
     {
@@ -158,6 +158,7 @@ public static class WindowTools
         else if (win.Left - (width - win.Width) >= 0)
         {
             win.Left -= width - win.Width;
+            win.Width = width;
         }
 
         //расширение
@@ -168,6 +169,7 @@ public static class WindowTools
         else if (win.Top - (height - win.Height) >= 0)
         {
             win.Top -= height - win.Height;
+            win.Height = height;
         }
     }
 

@@ -25,7 +25,7 @@ namespace BluePrismCnv.ViewModels
                 // error display for nothing.
                 if (_HasErrorToolboxXamlFolder == value) return;
                 _HasErrorToolboxXamlFolder = value;
-                OnPropertyChanged(FillInSignaturesSourceProperty.HasErrorToolboxXamlFolder);
+                OnPropertyChanged(OptionsPropertyChangedArgs.HasErrorToolboxXamlFolder);
             }
         }
 
@@ -65,7 +65,7 @@ namespace BluePrismCnv.ViewModels
             {
                 if (_HasErrorObjectsLibraryFolder == value) return;
                 _HasErrorObjectsLibraryFolder = value;
-                OnPropertyChanged(FillInSignaturesSourceProperty.HasErrorObjectsLibraryFolder);
+                OnPropertyChanged(OptionsPropertyChangedArgs.HasErrorObjectsLibraryFolder);
             }
         }
         
@@ -88,7 +88,7 @@ namespace BluePrismCnv.ViewModels
             {
                 if (_HasErrorVBOFolder == value) return;
                 _HasErrorVBOFolder = value;
-                OnPropertyChanged(FillInSignaturesSourceProperty.HasErrorVBOFolder);
+                OnPropertyChanged(OptionsPropertyChangedArgs.HasErrorVBOFolder);
             }
         }
         
@@ -109,7 +109,7 @@ namespace BluePrismCnv.ViewModels
             {
                 if (_HasErrorExternalDllsFolder == value) return;
                 _HasErrorExternalDllsFolder = value;
-                OnPropertyChanged(FillInSignaturesSourceProperty.HasErrorExternalDllsFolder);
+                OnPropertyChanged(OptionsPropertyChangedArgs.HasErrorExternalDllsFolder);
             }
         }
         

@@ -5,7 +5,7 @@ namespace BluePrismCnv.ViewModels;
 /// <summary>
 /// Cached event arguments for the HasError properties that OptionsViewModel raises.
 /// </summary>
-internal static class FillInSignaturesSourceProperty
+internal static class OptionsPropertyChangedArgs
 {
     public static readonly PropertyChangedEventArgs HasErrorToolboxXamlFolder = new(nameof(OptionsViewModel.HasErrorToolboxXamlFolder));
     public static readonly PropertyChangedEventArgs HasErrorObjectsLibraryFolder = new(nameof(OptionsViewModel.HasErrorObjectsLibraryFolder));

@@ -19,10 +19,10 @@ internal class GlobalStatistics
         List<GlobalStatistics> globalStat = File.Exists(statFilePath)
             ? File.ReadLines(statFilePath)
                 .Select(line => line.Split(sep, StringSplitOptions.TrimEntries))
-                .Select(s2 => new GlobalStatistics
+                .Select(parts => new GlobalStatistics
                 {
-                    _name = s2[1],
-                    _count = int.Parse(s2[0])
+                    _name = parts[1],
+                    _count = int.Parse(parts[0])
                 })
                 .ToList()
             : [];

@@ -203,10 +203,10 @@ public class ChooseResultFolderAndConvertingViewModel : BaseViewModel<ChooseResu
                         {
                             // The HTML log is written next to the produced project file, using the
                             // duration from the statistics.
-                            string? startFolder = Path.GetDirectoryName(res.SherpaProjectFilePath);
+                            string? projectFolder = Path.GetDirectoryName(res.SherpaProjectFilePath);
                             var duration = stats.Done();
-                            string? projLogPath = stats.ToText(duration);
-                            logFilePath = HtmlLogHelper.CreateLog(logSet, projLogPath, startFolder);
+                            string? statisticsText = stats.ToText(duration);
+                            logFilePath = HtmlLogHelper.CreateLog(logSet, statisticsText, projectFolder);
 
                             if (Settings.Default.IsOpenLogInBrowser)
                             {

@@ -22,12 +22,9 @@ using SherpaCore.Models;
 using Universal.UI;
 using Xceed.Wpf.Toolkit;
 using Xceed.Wpf.Toolkit.Primitives;
-using Y=BluePrismCnv.Properties.Settings;
 using CtWindow = Xceed.Wpf.Toolkit.ChildWindow;
 using Msg = Xceed.Wpf.Toolkit.MessageBox;
-using CC=BluePrismCnv.Business.ConvertSettings;
 using WinDialog=System.Windows.Forms.FolderBrowserDialog;
-using SwShow = System.Diagnostics.Process;
 using SearchOption =System.IO.SearchOption;
 using StageEm = BluePrismCnv.Views.StageEm;
 using static Helpers.Helper;
@@ -76,7 +73,7 @@ public class ConvertViewModel(
       new RelayCommand(() =>
       {
         string politics= _this.SelectedPolitics;
-        Y.Default.SelectedPolitics = politics == "<none>" ? "" : _this.SelectedPolitics;
+        Settings.Default.SelectedPolitics = politics == "<none>" ? "" : _this.SelectedPolitics;
         // SelectedPolitics is computed from the item flags, so it has to be raised by hand after
         // each selection change.
         _this.OnPropertyChanged(nameof(_this.SelectedPolitics));
@@ -109,12 +106,12 @@ public class ConvertViewModel(
   public bool CanConvert =>
       !HasErrorBluePrismProjectFile &&
       !HasErrorSherpaProjectFolder &&
-      FileHelper.NormalizePath(Y.Default.ResultFolder)
-      != FileHelper.NormalizePath(Path.GetDirectoryName(Y.Default.BluePrismProjectFile) ?? "") &&
+      FileHelper.NormalizePath(Settings.Default.ResultFolder)
+      != FileHelper.NormalizePath(Path.GetDirectoryName(Settings.Default.BluePrismProjectFile) ?? "") &&
       !_optionsViewModel.HasErrorObjectsLibraryFolder &&
       !_optionsViewModel.HasErrorVBOFolder &&
       !_optionsViewModel.HasErrorExternalDllsFolder &&
-      !string.IsNullOrWhiteSpace(Y.Default.CurrentProcess);
+      !string.IsNullOrWhiteSpace(Settings.Default.CurrentProcess);
       
 
   [Notify]
@@ -136,12 +133,12 @@ public class ConvertViewModel(
     {
       OpenFileDialog dlg = new OpenFileDialog
       {
-          InitialDirectory = FileHelper.GetInitialFolderForFile(Y.Default.BluePrismProjectFile),
+          InitialDirectory = FileHelper.GetInitialFolderForFile(Settings.Default.BluePrismProjectFile),
           Filter = "BluePrism project|*.bpprocess;*.bprelease"
       };
       if (dlg.ShowDialog() == true)
       {
-          Y.Default.BluePrismProjectFile = dlg.FileName;
+          Settings.Default.BluePrismProjectFile = dlg.FileName;
           // A new project file means a new set of processes, and the convert button depends on the
           // chosen process.
           _this._processesViewModel.Refresh();
@@ -164,11 +161,11 @@ public class ConvertViewModel(
     {
       using var dlg = new WinDialog
       {
-        SelectedPath = FileHelper.GetInitialFolderForFolder(Y.Default.ResultFolder)
+        SelectedPath = FileHelper.GetInitialFolderForFolder(Settings.Default.ResultFolder)
       };
       if (dlg.ShowDialog() == System.Windows.Forms.DialogResult.OK)
       {
-        Y.Default.ResultFolder = dlg.SelectedPath;
+        Settings.Default.ResultFolder = dlg.SelectedPath;
         _this.OnPropertyChanged(nameof(_this.CanConvert));
       }
     });
@@ -277,7 +274,7 @@ public class ConvertViewModel(
                                        }
                               )
                           );
-                        CC convertSettings = new CC(
+                        ConvertSettings convertSettings = new ConvertSettings(
                             Settings.Default.IsCleanProjectResultFolder,
                             Settings.Default.IsCollapsedToDoContainers,
                             Settings.Default.IsAddStopForToDoContainers,

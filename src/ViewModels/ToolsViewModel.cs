@@ -105,10 +105,10 @@ public class ToolsViewModel : BaseViewModel<ToolsViewModel>
             {
                var logText = string.Empty;
                var vboFolder = Properties.Settings.Default.VBOFolderForSnippets;
-               var sherlaFolder = Properties.Settings.Default.SherpaLibraryFolder;
+               var sherpaFolder = Properties.Settings.Default.SherpaLibraryFolder;
                // The folder settings are copied into locals because GenerateSnippets takes them by
                // ref, and a property cannot be passed by ref.
-               _this._snippetsGenerator.GenerateSnippets(ref vboFolder, ref sherlaFolder, messageToLog =>
+               _this._snippetsGenerator.GenerateSnippets(ref vboFolder, ref sherpaFolder, messageToLog =>
                {
                   // Log lines are only collected here and shown once in a single box after
                   // generation finishes.

@@ -153,8 +153,7 @@ public class ConvertStatistics : StatisticsBase, IConvertStatistics
 
         }
 
-        var res = txtBlder.ToString();
-        return res;
+        return txtBlder.ToString();
     }
 
     public string ToText(in TimeSpan elapsedTime)

@@ -151,8 +151,7 @@ public class Statistics : StatisticsBase, IStatistics
             }
         }
 
-        string result = sb.ToString();
-        return result;
+        return sb.ToString();
     }
 
     internal static void AppendNavigateDetails(in StringBuilder resultSb, IReadOnlyDictionary<string, int> statDic)
@@ -161,7 +160,7 @@ public class Statistics : StatisticsBase, IStatistics
         // are indented under it.
         foreach (KeyValuePair<string, int> kv in statDic.Where(kv => kv.Key.StartsWith(navigateName) && kv.Key != navigateName).OrderByDescending(kv => kv.Value))
         {
-            _ = resultSb.AppendLine($"      {kv.Key}: {kv.Value}");
+            resultSb.AppendLine($"      {kv.Key}: {kv.Value}");
         }
     }
 }

@@ -61,7 +61,7 @@ public class BluePrismProcessesViewModel : BaseViewModel<ConvertViewModel>
             // name is not kept.
             Application.Current.Dispatcher.Invoke(() =>
             {
-                _ = Xceed.Wpf.Toolkit.MessageBox.Show(Application.Current.MainWindow, ex.ToStringWithInners(), "Error", MessageBoxButton.OK, MessageBoxImage.Error);
+                Xceed.Wpf.Toolkit.MessageBox.Show(Application.Current.MainWindow, ex.ToStringWithInners(), "Error", MessageBoxButton.OK, MessageBoxImage.Error);
             });
         }
         finally

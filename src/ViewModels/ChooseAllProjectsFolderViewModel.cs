@@ -96,8 +96,7 @@ namespace BluePrismCnv.ViewModels
                         Application.Current.Dispatcher.Invoke(() =>
                         {
                             _this._navigationService.NavigateToView("DuplicatesMapResultPage");
-                            var dr = new DuplicatesResultMessage(logText);
-                            _ = WeakReferenceMessenger.Default.Send(dr);
+                            WeakReferenceMessenger.Default.Send(new DuplicatesResultMessage(logText));
                         });
                     }
                     catch (OperationCanceledException) { /* Do nothing */}

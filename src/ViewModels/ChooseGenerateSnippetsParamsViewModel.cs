@@ -123,7 +123,7 @@ namespace BluePrismCnv.ViewModels
                         // including their inner exceptions.
                         Application.Current.Dispatcher.Invoke(() =>
                         {
-                            _ = Xceed.Wpf.Toolkit.MessageBox.Show(Application.Current.MainWindow, x.ToStringWithInners(),
+                            Xceed.Wpf.Toolkit.MessageBox.Show(Application.Current.MainWindow, x.ToStringWithInners(),
                                 "Error", MessageBoxButton.OK, MessageBoxImage.Error);
                         });
                     }

@@ -69,14 +69,12 @@ public class ChooseResultFolderAndConvertingViewModel : BaseViewModel<ChooseResu
         SetSherpaProjectFolderCommand = new RelayCommand(
             () =>
             {
-                var folderBrowserDialog = new FolderBrowserDialog();
-                var dialog = folderBrowserDialog;
+                using var folderDialog = new FolderBrowserDialog();
                 var folder = Settings.Default.ResultFolder;
                 // The initial dialog path comes from the last result folder, passed by reference
                 // so the helper can adjust it.
-                dialog.SelectedPath = FileHelper.GetInitialFolderForFolder(ref folder);
+                folderDialog.SelectedPath = FileHelper.GetInitialFolderForFolder(ref folder);
 
-                using var folderDialog = dialog;
                 if (folderDialog.ShowDialog() == System.Windows.Forms.DialogResult.OK)
                 {
                     Settings.Default.ResultFolder = folderDialog.SelectedPath;
@@ -134,31 +132,31 @@ public class ChooseResultFolderAndConvertingViewModel : BaseViewModel<ChooseResu
 
                         var startEnd = new ProgessCallback(
                                 Convert: new StartEndCallback(
-                                    () => _ = Application.Current.Dispatcher.Invoke(() => _this.ConvertStage = StageEm.Working),
-                                    () => _ = Application.Current.Dispatcher.Invoke(() => _this.ConvertStage = StageEm.Done)
+                                    () => Application.Current.Dispatcher.Invoke(() => _this.ConvertStage = StageEm.Working),
+                                    () => Application.Current.Dispatcher.Invoke(() => _this.ConvertStage = StageEm.Done)
                                 ),
                                 Link: new StartEndCallback(
-                                    () => _ = Application.Current.Dispatcher.Invoke(() => _this.LinkStage = StageEm.Working),
-                                    () => _ = Application.Current.Dispatcher.Invoke(() => _this.LinkStage = StageEm.Done)
+                                    () => Application.Current.Dispatcher.Invoke(() => _this.LinkStage = StageEm.Working),
+                                    () => Application.Current.Dispatcher.Invoke(() => _this.LinkStage = StageEm.Done)
                                 ),
                                 Arrangement: new StartEndCallback(
-                                    () => _ = Application.Current.Dispatcher.Invoke(() => _this.ArrangementStage = StageEm.Working),
+                                    () => Application.Current.Dispatcher.Invoke(() => _this.ArrangementStage = StageEm.Working),
                                     () =>
                                     {
                                         _this._incProgressValue(PROGESS_ARRANGEMENT_DONE);
-                                        _ = Application.Current.Dispatcher.Invoke(() => _this.ArrangementStage = StageEm.Done);
+                                        Application.Current.Dispatcher.Invoke(() => _this.ArrangementStage = StageEm.Done);
                                     }
                                 ),
                                 Save: new StartEndCallback(
                                     () =>
                                     {
                                         _this._incProgressValue(PROGESS_SAVE);
-                                        _ = Application.Current.Dispatcher.Invoke(() => _this.SaveStage = StageEm.Working);
+                                        Application.Current.Dispatcher.Invoke(() => _this.SaveStage = StageEm.Working);
                                     },
                                     () =>
                                     {
                                         _this._incProgressValue(PROGESS_SAVE_DONE);
-                                        _ = Application.Current.Dispatcher.Invoke(() => _this.SaveStage = StageEm.Done);
+                                        Application.Current.Dispatcher.Invoke(() => _this.SaveStage = StageEm.Done);
                                     }
                                 )
                             );
@@ -177,7 +175,7 @@ public class ChooseResultFolderAndConvertingViewModel : BaseViewModel<ChooseResu
                                     // The decision window is reused for every object path. Once
                                     // ForAllDecision is set, its last DialogResult answers all
                                     // later paths without showing it again.
-                                    _ = _this.CleanObjFilesDecisionVM.ObjectPath = objPath;
+                                    _this.CleanObjFilesDecisionVM.ObjectPath = objPath;
                                     
                                     return _this.CleanObjFilesDecisionVM.ForAllDecision
                                         ? cleanObjFilesDecisionWin.DialogResult == true
@@ -188,7 +186,7 @@ public class ChooseResultFolderAndConvertingViewModel : BaseViewModel<ChooseResu
                                                     , Settings.Default.CurrentProcess
                                                     , Settings.Default.ResultFolder
                                                     , in settings
-                                                    , (level, page, message, stage) => _ = logSet.Add(new(level, page, message, stage))
+                                                    , (level, page, message, stage) => logSet.Add(new(level, page, message, stage))
                                                     , _this._cancellation, startEnd
                                                     , stats);
                         // Progress is forced to the end even when the convertor returns null, so
@@ -244,7 +242,7 @@ public class ChooseResultFolderAndConvertingViewModel : BaseViewModel<ChooseResu
                         {
                             Application.Current.Dispatcher.Invoke(() =>
                             {
-                                _ = MessageBox.Show(Application.Current.MainWindow, errorMessage, "Error", MessageBoxButton.OK, MessageBoxImage.Error);
+                                MessageBox.Show(Application.Current.MainWindow, errorMessage, "Error", MessageBoxButton.OK, MessageBoxImage.Error);
                             });
                         }
                     }
@@ -252,7 +250,7 @@ public class ChooseResultFolderAndConvertingViewModel : BaseViewModel<ChooseResu
                     {
                         Application.Current.Dispatcher.Invoke(() =>
                         {
-                            _ = MessageBox.Show(Application.Current.MainWindow, ex.ToStringWithInners(), "Error", MessageBoxButton.OK, MessageBoxImage.Error);
+                            MessageBox.Show(Application.Current.MainWindow, ex.ToStringWithInners(), "Error", MessageBoxButton.OK, MessageBoxImage.Error);
                         });
                     }
                     finally
@@ -264,7 +262,7 @@ public class ChooseResultFolderAndConvertingViewModel : BaseViewModel<ChooseResu
                         WeakReferenceMessenger.Default.Send(new TaskbarProgessMessage(_this._progressValue));
                         // The title is switched to the results page even when the run failed or
                         // update checking stopped it.
-                        _ = Application.Current.Dispatcher.Invoke(() => WeakReferenceMessenger.Default.Send(new UpdateTitleMessage("Results page")));
+                        Application.Current.Dispatcher.Invoke(() => WeakReferenceMessenger.Default.Send(new UpdateTitleMessage("Results page")));
                         _this.IsConverting = false;
                     }
                 });

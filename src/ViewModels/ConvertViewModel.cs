@@ -286,10 +286,9 @@ public class ConvertViewModel(
                             async objPath =>
                             {
                               _this.CleanObjFilesDecisionVM.ObjectPath = objPath;
-                              var res = _this.CleanObjFilesDecisionVM.ForAllDecision ?
+                              return _this.CleanObjFilesDecisionVM.ForAllDecision ?
                                         cleanObjFilesDecisionWin.DialogResult == true :
-                                        await cleanObjFilesDecisionWin.ShowDialogAsync() == true;  
-                              return res;
+                                        await cleanObjFilesDecisionWin.ShowDialogAsync() == true;
                             }
                             );
                         // The convertor is synchronous; log messages are collected into a set and
@@ -349,7 +348,7 @@ public class ConvertViewModel(
                         _this._progressValue = 0d;
                         // Zero is sent so the taskbar progress indicator is cleared whatever way
                         // the run ended.
-                        IMessengerExtensions.Send(WeakReferenceMessenger.Default, new TaskbarProgessMessage(_this._progressValue));
+                        WeakReferenceMessenger.Default.Send(new TaskbarProgessMessage(_this._progressValue));
                         _this.IsConverting = false;
                     }
                 }
@@ -413,7 +412,7 @@ public class ConvertViewModel(
     // Progress only moves forward: a stage callback reporting 0.6 after 0.85 leaves the bar at
     // 0.85, and the new maximum is broadcast as a taskbar message each time.
     _progressValue = Math.Max(_progressValue,  newValue);
-    IMessengerExtensions.Send(WeakReferenceMessenger.Default, new TaskbarProgessMessage(_progressValue));
+    WeakReferenceMessenger.Default.Send(new TaskbarProgessMessage(_progressValue));
   }
 
   private double _progressValue = 0d;
